@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
@@ -47,6 +48,142 @@ namespace Tests
 
             Assert.Equal(0, login.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
             Assert.Equal(new object[] { "ana" }, (object[])dataOut);
+        }
+
+        [Fact]
+        public void GenericSendsDBNullAsOneEmptyString()
+        {
+            Login("ana");
+            object dataOut;
+            Assert.Equal(2, login.Generic(new object[] { "a", 5 }, out dataOut));
+            Assert.Equal(new object[] { "a", 5 }, (object[])dataOut);
+
+            Assert.Equal(1, login.Generic(DBNull.Value, out dataOut));
+            Assert.Equal(new object[] { "" }, (object[])dataOut);
+        }
+
+        [Fact]
+        public void BuscarFechaServidorReturnsTheServersDate()
+        {
+            Login("ana");
+            Assert.InRange(login.BuscarFechaServidor(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
+        }
+
+        [Fact]
+        public void ActualizarSalidasReachesTheServer()
+        {
+            Login("ana");
+            TextWriter console = Console.Out;
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                login.ActualizarSalidas("NM001");
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Contains("ana", output.ToString());
+            Assert.Contains("NM001", output.ToString());
+        }
+
+        [Fact]
+        public void BuscarPathProgramaArregloReturnsAPathForEachProgram()
+        {
+            Login("ana");
+            object dataOut;
+            login.BuscarPathProgramaArreglo(new object[] { "NM001", "RH002" }, "-x", "A", "ana", out dataOut);
+            Assert.Equal(new object[] { "NM001.exe -x", "RH002.exe -x" }, (object[])dataOut);
+        }
+
+        [Fact]
+        public void GenerarRMTReturnsTheServersCode()
+        {
+            Login("ana");
+            Assert.Equal(3, login.GenerarRMT(new object[] { "1", "2", "3" }));
+        }
+
+        [Fact]
+        public void EjecutarSQLRunsForTheAssignedCompany()
+        {
+            Login("ana");
+            login.AsignaEmpresa(new object[] { "420" });
+            object dataOut;
+            string error;
+            Assert.Equal(0, login.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
+            Assert.Equal(new object[] { "420", "SELECT 1" }, (object[])dataOut);
+
+            Assert.Equal(1, login.EjecutarSQL(new object[] { "" }, out dataOut, out error));
+            Assert.Equal("Sentencia SQL vacia", error);
+        }
+
+        [Fact]
+        public void DataSnapCallsReachTheProvider()
+        {
+            Login("ana");
+            byte[] packet = { 1, 2, 3 };
+            object ownerData = "owner";
+            object parameters = DBNull.Value;
+            int count;
+            Assert.Equal(DBNull.Value, login.AS_ApplyUpdates("dspClientes", packet, -1, out count, ref ownerData));
+            Assert.Equal(0, count);
+            Assert.Equal(packet, login.AS_GetRecords("dspClientes", -1, out count, 0, null, ref parameters, ref ownerData));
+            Assert.Equal(1, count);
+            Assert.Equal("", parameters);
+            Assert.Contains("dspClientes", (string)login.AS_GetProviderNames());
+            Assert.Equal("owner", login.AS_GetParams("dspClientes", ref ownerData));
+            Assert.Equal("fila", login.AS_RowRequest("dspClientes", "fila", 0, ref ownerData));
+            Assert.Equal("", login.AS_DataRequest("dspClientes", DBNull.Value));
+            Assert.Equal("dato", login.AS_DataRequest("dspClientes", new object[] { "dato" }));
+            login.AS_Execute("dspClientes", "DELETE FROM X", ref parameters, ref ownerData);
+            Assert.Equal("DELETE FROM X", parameters);
+        }
+
+        [Fact]
+        public void AServerFaultBecomesACOMException()
+        {
+            object dataOut;
+            COMException error = Assert.Throws<COMException>(() => login.Generic(new object[] { "a" }, out dataOut));
+            Assert.Equal("No hay un usuario conectado en esta sesion", error.Message);
+        }
+
+        [Fact]
+        public void ALostConnectionLogsInAgainAndRetries()
+        {
+            Login("ana");
+            object ownerData = "";
+            int count;
+            login.AS_ApplyUpdates("dspReconexion", new byte[] { 9 }, -1, out count, ref ownerData);
+            host.Abort();
+            host = KPeLoginWCF.KPeLoginWCF.Open(port);
+
+            object dataOut;
+            string error;
+            Assert.Equal(0, login.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
+            host.Abort();
+            host = KPeLoginWCF.KPeLoginWCF.Open(port);
+            object parameters = DBNull.Value;
+            Assert.Equal(new byte[] { 9 }, login.AS_GetRecords("dspReconexion", -1, out count, 0, "", ref parameters, ref ownerData));
+        }
+
+        [Fact]
+        public void ALostConnectionBeforeProgramLoginReturnsZeroWithTheError()
+        {
+            login.BuscarFechaServidor();
+            host.Abort();
+            object dataOut;
+            string error;
+            Assert.Equal(0, login.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
+            Assert.False(string.IsNullOrEmpty(error));
+        }
+
+        [Fact]
+        public void AfterDisposeACallFails()
+        {
+            Login("ana");
+            login.Dispose();
+            Assert.Throws<COMException>(() => login.BuscarFechaServidor());
         }
     }
 }

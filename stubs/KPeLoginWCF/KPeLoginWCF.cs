@@ -7,7 +7,8 @@ using KPeLoginBD.ServiceReference;
 
 namespace KPeLoginWCF
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    // Mono sends a FaultException's own text to the client only with IncludeExceptionDetailInFaults.
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class KPeLoginWCF : IKPeLoginWCF
     {
         private static Dictionary<string, object> providers = new Dictionary<string, object>();
