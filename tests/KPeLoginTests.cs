@@ -65,7 +65,6 @@ namespace Tests
         [Fact]
         public void BuscarFechaServidorReturnsTheServersDate()
         {
-            Login("ana");
             Assert.InRange(login.BuscarFechaServidor(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
         }
 
