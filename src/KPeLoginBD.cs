@@ -55,6 +55,7 @@ namespace KPeLoginBD
         {
             this.g_valueA = valueA;
             this.g_valueB = valueB;
+            Dispose();
 
             ServiceWrapper<ServiceReference.IKPeLoginWCF> _ServiceClient = new ServiceWrapper<ServiceReference.IKPeLoginWCF>(valueA, valueB);
             this.com = _ServiceClient.Channel;
@@ -66,7 +67,7 @@ namespace KPeLoginBD
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            object a, b, c;
+            object a, b;
             try
             {
                 a = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -87,10 +88,7 @@ namespace KPeLoginBD
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                c = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (c == null) { return DBNull.Value; }
-                else { return c; };
-
+                throw new COMException(ex.GetType().FullName + this.Message);
             }
             catch (Exception ex)
             {
@@ -303,13 +301,13 @@ namespace KPeLoginBD
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -495,9 +493,6 @@ namespace KPeLoginBD
             object[] DataIN1, DataOut1;
             int lastInt1;
 
-            object[] DataIN2, DataOut2;
-            int lastInt2;
-
             try
             {
                 DataIN = (object[])pDataIN;
@@ -520,10 +515,7 @@ namespace KPeLoginBD
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                DataIN2 = (object[])pDataIN;
-                lastInt2 = com.EjecutarSQL(DataIN2, out DataOut2, out pStError);
-                pDataOUT = DataOut2;
-                return lastInt2;
+                throw new COMException(ex.GetType().FullName + '\u0020' + '\u0020' + this.Message);
             }
             catch (Exception ex)
             {

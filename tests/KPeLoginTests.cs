@@ -2,8 +2,11 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
+using System.Threading.Tasks;
 using KPeLoginBD;
 using Xunit;
 
@@ -36,6 +39,12 @@ namespace Tests
             object dataOut;
             string error;
             Assert.Equal(0, login.ProgramLogin(new object[] { user }, out dataOut, out error));
+        }
+
+        private void SetOperationTimeout(TimeSpan timeout)
+        {
+            object channel = typeof(KPeLogin).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(login);
+            ((IContextChannel)channel).OperationTimeout = timeout;
         }
 
         [Fact]
@@ -115,6 +124,10 @@ namespace Tests
 
             Assert.Equal(1, login.EjecutarSQL(new object[] { "" }, out dataOut, out error));
             Assert.Equal("Sentencia SQL vacia", error);
+
+            SetOperationTimeout(TimeSpan.FromSeconds(1));
+            Assert.Throws<COMException>(() => login.EjecutarSQL(new object[] { "WAITFOR DELAY '00:00:02'" }, out dataOut, out error));
+            Assert.Equal(0, login.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
         }
 
         [Fact]
@@ -137,6 +150,14 @@ namespace Tests
             Assert.Equal("dato", login.AS_DataRequest("dspClientes", new object[] { "dato" }));
             login.AS_Execute("dspClientes", "DELETE FROM X", ref parameters, ref ownerData);
             Assert.Equal("DELETE FROM X", parameters);
+
+            object providers = typeof(KPeLoginWCF.KPeLoginWCF).GetField("providers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            ManualResetEvent locked = new ManualResetEvent(false);
+            Task busy = Task.Run(() => { lock (providers) { locked.Set(); Thread.Sleep(2000); } });
+            locked.WaitOne();
+            SetOperationTimeout(TimeSpan.FromSeconds(1));
+            Assert.Throws<COMException>(() => login.AS_ApplyUpdates("dspClientes", packet, -1, out count, ref ownerData));
+            busy.Wait();
         }
 
         [Fact]
@@ -156,24 +177,18 @@ namespace Tests
             login.AS_ApplyUpdates("dspReconexion", new byte[] { 9 }, -1, out count, ref ownerData);
             host.Abort();
             host = KPeLoginWCF.KPeLoginWCF.Open(port);
-
-            object dataOut;
-            string error;
-            Assert.Equal(0, login.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
-            host.Abort();
-            host = KPeLoginWCF.KPeLoginWCF.Open(port);
             object parameters = DBNull.Value;
             Assert.Equal(new byte[] { 9 }, login.AS_GetRecords("dspReconexion", -1, out count, 0, "", ref parameters, ref ownerData));
         }
 
         [Fact]
-        public void ALostConnectionBeforeProgramLoginReturnsZeroWithTheError()
+        public void ALostConnectionBeforeProgramLoginReturnsOneWithTheError()
         {
             login.BuscarFechaServidor();
             host.Abort();
             object dataOut;
             string error;
-            Assert.Equal(0, login.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
+            Assert.Equal(1, login.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
             Assert.False(string.IsNullOrEmpty(error));
         }
 

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;
+using System.Threading;
 using KPeLoginBD.ServiceReference;
 
 namespace KPeLoginWCF
@@ -102,6 +103,11 @@ namespace KPeLoginWCF
             {
                 pStError = "Sentencia SQL vacia";
                 return 1;
+            }
+            TimeSpan delay;
+            if (((string)pDataIN[0]).StartsWith("WAITFOR DELAY '") && TimeSpan.TryParse(((string)pDataIN[0]).Substring(15).TrimEnd('\''), out delay))
+            {
+                Thread.Sleep(delay);
             }
             pDataOUT = new object[] { company, pDataIN[0] };
             return 0;
