@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.Threading;
-using System.Threading.Tasks;
 using KPeLoginBD;
 using Xunit;
 
@@ -153,11 +152,12 @@ namespace Tests
 
             object providers = typeof(KPeLoginWCF.KPeLoginWCF).GetField("providers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             ManualResetEvent locked = new ManualResetEvent(false);
-            Task busy = Task.Run(() => { lock (providers) { locked.Set(); Thread.Sleep(2000); } });
+            Thread busy = new Thread(() => { lock (providers) { locked.Set(); Thread.Sleep(2000); } });
+            busy.Start();
             locked.WaitOne();
             SetOperationTimeout(TimeSpan.FromSeconds(1));
             Assert.Throws<COMException>(() => login.AS_ApplyUpdates("dspClientes", packet, -1, out count, ref ownerData));
-            busy.Wait();
+            busy.Join();
         }
 
         [Fact]
