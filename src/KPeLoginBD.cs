@@ -370,15 +370,15 @@ namespace KPeLoginBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + '\u0020' + '\u0020' + this.Message);
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + '\u0020'+'\u0020' + this.Message);
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
             }
             catch (Exception ex)
             {
-                throw new COMException(ex.GetType().FullName +'\u0020' + '\u0020' + ex.Message);
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
         }
 
@@ -394,15 +394,15 @@ namespace KPeLoginBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + '\u0020' + '\u0020' + this.Message);
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + '\u0020' + '\u0020' + this.Message);
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
             }
             catch (Exception ex)
             {
-                throw new COMException(ex.GetType().FullName + '\u0020' + '\u0020' + ex.Message);
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
         }
 
@@ -422,15 +422,15 @@ namespace KPeLoginBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + '\u0020' + '\u0020' + this.Message);
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + '\u0020' + '\u0020' + this.Message);
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
             }
             catch (Exception ex)
             {
-                throw new COMException(ex.GetType().FullName + '\u0020' + '\u0020' + ex.Message);
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
         }
         
@@ -448,15 +448,15 @@ namespace KPeLoginBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + '\u0020' + '\u0020' + this.Message);
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + '\u0020' + '\u0020' + this.Message);
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
             }
             catch (Exception ex)
             {
-                throw new COMException(ex.GetType().FullName + '\u0020' + '\u0020' + ex.Message);
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
         }
 
@@ -473,15 +473,15 @@ namespace KPeLoginBD
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(ex.GetType().FullName + '\u0020' + '\u0020' + this.Message);
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(ex.GetType().FullName + '\u0020' + '\u0020' + this.Message);
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
             }
             catch (Exception ex)
             {
-                throw new COMException(ex.GetType().FullName + '\u0020' + '\u0020' + ex.Message);
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
         }
 
@@ -515,11 +515,11 @@ namespace KPeLoginBD
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                throw new COMException(ex.GetType().FullName + '\u0020' + '\u0020' + this.Message);
+                throw new COMException(ex.GetType().FullName + "  " + this.Message);
             }
             catch (Exception ex)
             {
-                throw new COMException(ex.GetType().FullName + '\u0020' + '\u0020' + ex.Message);
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
 
         }
