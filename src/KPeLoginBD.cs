@@ -11,7 +11,7 @@ namespace KPeLoginBD
     public interface IKPeLogin
     {
 
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -34,8 +34,8 @@ namespace KPeLoginBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public KPeLogin()
@@ -44,20 +44,20 @@ namespace KPeLoginBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(this.g_data_in, out this.g_data_out, out this.g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
+            this.g_host = host;
+            this.g_port = port;
             Dispose();
 
-            ServiceWrapper<ServiceReference.IKPeLoginWCF> _ServiceClient = new ServiceWrapper<ServiceReference.IKPeLoginWCF>(valueA, valueB);
+            ServiceWrapper<ServiceReference.IKPeLoginWCF> _ServiceClient = new ServiceWrapper<ServiceReference.IKPeLoginWCF>(host, port);
             this.com = _ServiceClient.Channel;
         }
 
