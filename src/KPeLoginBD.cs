@@ -361,8 +361,7 @@ namespace KPeLoginBD
         {
             try
             {                
-                DateTime pdt = com.BuscarFechaServidor();
-                return pdt;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException fe)
             {
@@ -439,8 +438,7 @@ namespace KPeLoginBD
             try
             {
                 object[] Params = (object[])pDataIN;
-                int _intUltimo = com.GenerarRMT(Params);
-                return _intUltimo;
+                return com.GenerarRMT(Params);
             }
             catch (FaultException fe)
             {
@@ -490,9 +488,6 @@ namespace KPeLoginBD
             object[] DataIN,DataOut;
             int lastInt;
 
-            object[] DataIN1, DataOut1;
-            int lastInt1;
-
             try
             {
                 DataIN = (object[])pDataIN;
@@ -507,10 +502,10 @@ namespace KPeLoginBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                DataIN1 = (object[])pDataIN;
-                lastInt1 = com.EjecutarSQL(DataIN1, out DataOut1, out pStError);
-                pDataOUT = DataOut1;
-                return lastInt1;
+                DataIN = (object[])pDataIN;
+                lastInt = com.EjecutarSQL(DataIN, out DataOut, out pStError);
+                pDataOUT = DataOut;
+                return lastInt;
             }
             catch (TimeoutException ex)
             {
