@@ -104,7 +104,7 @@ namespace KPeLoginBD
             if (Params is System.DBNull) { Params = ""; };
 
             object[] arrParams;
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
             {
                 arrParams = (object[])Params;
             }
@@ -329,7 +329,7 @@ namespace KPeLoginBD
             }
             else
             {
-                arrParams = ((object[])pDataIN);
+                arrParams = (object[])pDataIN;
             }
             try
             {
